@@ -220,7 +220,7 @@ namespace SourceModel
                     {
                         if (lVar.isVarTypePrimitive())
                             argTypeList.Add(lVar.getVarPrimitiveType());
-                        else
+                        else if (lVar.getVarType() != null)
                             argTypeList.Add(lVar.getVarType().name);
                         break;
                     }
@@ -238,7 +238,7 @@ namespace SourceModel
                     {
                         if (field.isFieldTypePrimitive())
                             argTypeList.Add(field.getFieldPrimitiveType());
-                        else
+                        else if (field.getFieldType() != null)
                             argTypeList.Add(field.getFieldType().name);
                         break;
                     }
