@@ -12,7 +12,7 @@ namespace SourceModel
         private SM_Project project;
         private SM_TypeInfo typeInfo;
 
-        public SM_Field(FieldDeclarationSyntax fieldDecl, VariableDeclaratorSyntax variable, SM_Project project)
+        internal SM_Field(FieldDeclarationSyntax fieldDecl, VariableDeclaratorSyntax variable, SM_Project project)
         {
             this.fieldDecl = fieldDecl;
             this.project = project;

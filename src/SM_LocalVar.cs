@@ -13,7 +13,7 @@ namespace SourceModel
         private SM_Project project;
         private SM_TypeInfo typeInfo;
 
-        public SM_LocalVar(LocalDeclarationStatementSyntax localDecl, VariableDeclaratorSyntax variable, SM_Project project)
+        internal SM_LocalVar(LocalDeclarationStatementSyntax localDecl, VariableDeclaratorSyntax variable, SM_Project project)
         {
             this.localDecl = localDecl;
             this.project = project;

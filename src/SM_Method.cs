@@ -16,7 +16,7 @@ namespace SourceModel
         private List<SM_Parameter> parameterList = new List<SM_Parameter>();
         private List<SM_LocalVar> localVarList = new List<SM_LocalVar>();
 
-        public SM_Method(MethodDeclarationSyntax methodDecl, SM_Type type, SM_Project project)
+        internal SM_Method(MethodDeclarationSyntax methodDecl, SM_Type type, SM_Project project)
         {
             this.methodDecl = methodDecl;
             this.type = type;

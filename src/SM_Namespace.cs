@@ -14,7 +14,7 @@ namespace SourceModel
         private SM_Project project;
         private List<SM_Type> typeList = new List<SM_Type>();
 
-        public SM_Namespace(String name, SM_Project project)
+        internal SM_Namespace(String name, SM_Project project)
         {
             this.name = name;
             this.project = project;

@@ -12,7 +12,7 @@ namespace SourceModel
         private SM_Project project;
         private SM_TypeInfo typeInfo;
 
-        public SM_Parameter(ParameterSyntax parameter, SM_Project project)
+        internal SM_Parameter(ParameterSyntax parameter, SM_Project project)
         {
             this.parameter = parameter;
             this.project = project;

@@ -15,7 +15,7 @@ namespace SourceModel
         private List<SM_Method> methodList = new List<SM_Method>();
         private List<SM_Field> fieldList = new List<SM_Field>();
 
-        public SM_Type(BaseTypeDeclarationSyntax typeDecl, SM_Project project)
+        internal SM_Type(BaseTypeDeclarationSyntax typeDecl, SM_Project project)
         {
             this.typeDecl = typeDecl;
             this.project = project;
