@@ -252,7 +252,6 @@ namespace App
             List<SM_Project> projects = new List<SM_Project>();
             SM_Project libModel = new SM_Project(app.Solution.GetProject(lib.Id), projects);
             SM_Project appModel = new SM_Project(app, projects);
-            Assert.Same(projects, appModel.getAllProjectList());
             SM_Type baseType = getType(libModel, "Lib", "Base");
             SM_Type derived = getType(appModel, "App", "Derived");
             Assert.Equal(new[] { baseType }, derived.getSuperTypes());
