@@ -94,13 +94,13 @@ namespace SourceModel
         }
 
         /// <summary>
-        /// Every declaration in the file scans the same whole tree, and the list is never cleared.
-        /// With two types, or a second call, each using directive appears more than once.
+        /// Every declaration in the file scans the same whole tree; a name already in the list is
+        /// skipped, so two types, or a second call, list each using directive once.
         /// </summary>
         internal List<String> createImportedNamespaceList()
         {
             foreach (BaseTypeDeclarationSyntax typeSyntax in typeDeclList)
-                importedNamespaceList.AddRange(typeSyntax.SyntaxTree.GetRoot().DescendantNodes().Where(x => x.IsKind(SyntaxKind.UsingDirective)).Cast<UsingDirectiveSyntax>().Select(x => x.Name.ToString()).ToList());
+                importedNamespaceList.AddRange(typeSyntax.SyntaxTree.GetRoot().DescendantNodes().Where(x => x.IsKind(SyntaxKind.UsingDirective)).Cast<UsingDirectiveSyntax>().Select(x => x.Name.ToString()).Where(x => !importedNamespaceList.Contains(x)).ToList());
             return importedNamespaceList;
         }
 

@@ -147,14 +147,14 @@ namespace App
         }
 
         [Fact]
-        public void J2_sourceFilesCountLinesRepeatImportsPerTypeAndSurviveAnUnreadableFile()
+        public void J2_sourceFilesCountLinesListEachImportOnceAndSurviveAnUnreadableFile()
         {
             List<SM_SourceFile> files = createModel().getSourceFileList();
             Assert.Equal(2, files.Count);
             Assert.Equal(Path.Combine(folder, "Shapes0.cs"), files[0].getFilename());
             Assert.Equal(geoSource.Split('\n').Length, files[0].totalFileLOC);
-            // Three top-level types in the file, so its one using directive is listed three times.
-            Assert.Equal(new[] { "System", "System", "System" }, files[0].getImportedNamespaceList());
+            // Three top-level types in the file, and its one using directive is listed once.
+            Assert.Equal(new[] { "System" }, files[0].getImportedNamespaceList());
             Assert.Equal(new[] { "System", "System.Collections.Generic", "Geo" }, files[1].getImportedNamespaceList());
 
             Project gone = createProject(new AdhocWorkspace().CurrentSolution, "Gone", "namespace G { class C { } }");
