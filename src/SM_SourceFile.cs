@@ -42,12 +42,12 @@ namespace SourceModel
         /// Reads the file from disk at construction. If reading fails with an IOException, the
         /// content stays null and totalFileLOC is 0.
         /// </summary>
-        public SM_SourceFile(SM_Project sM_Project, BaseTypeDeclarationSyntax CDS)
+        public SM_SourceFile(SM_Project sM_Project, BaseTypeDeclarationSyntax typeDeclNode)
         {
             project = sM_Project;
-            syntaxTree = CDS.SyntaxTree;
-            fileName = Convert.ToString(CDS.SyntaxTree.FilePath);
-            typeDeclList.Add(CDS);
+            syntaxTree = typeDeclNode.SyntaxTree;
+            fileName = Convert.ToString(typeDeclNode.SyntaxTree.FilePath);
+            typeDeclList.Add(typeDeclNode);
             fileContent = readFileContent();
             totalFileLOC = getFileLOC(fileContent);
 
