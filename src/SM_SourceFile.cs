@@ -46,7 +46,7 @@ namespace SourceModel
         {
             project = sM_Project;
             syntaxTree = typeDeclNode.SyntaxTree;
-            fileName = Convert.ToString(typeDeclNode.SyntaxTree.FilePath);
+            fileName = typeDeclNode.SyntaxTree.FilePath;
             typeDeclList.Add(typeDeclNode);
             fileContent = readFileContent();
             totalFileLOC = getFileLOC(fileContent);
