@@ -117,8 +117,7 @@ namespace SourceModel
             Debug.Assert(invNode != null);
             Debug.Assert(project != null);
             Debug.Assert(callerMethod != null);
-            Microsoft.CodeAnalysis.Compilation project_compiled = project.GetcompiledSource;
-            Microsoft.CodeAnalysis.SemanticModel model = project_compiled.GetSemanticModel(invNode.SyntaxTree);
+            Microsoft.CodeAnalysis.SemanticModel model = project.GetcompiledSource.GetSemanticModel(invNode.SyntaxTree);
             Microsoft.CodeAnalysis.ITypeSymbol ts = model.GetTypeInfo(invNode).Type;
             if (ts != null)
             {
@@ -275,11 +274,8 @@ namespace SourceModel
             Debug.Assert(project != null);
             if (HashTable.query(node))
                 return null;
-            Microsoft.CodeAnalysis.Compilation project_compiled = project.GetcompiledSource;
-            Microsoft.CodeAnalysis.SemanticModel model = project_compiled.GetSemanticModel(node.SyntaxTree);
-            TypeSyntax node_type = node.Type;
-
-            Microsoft.CodeAnalysis.ITypeSymbol baseType = model.GetTypeInfo(node_type).Type;
+            Microsoft.CodeAnalysis.SemanticModel model = project.GetcompiledSource.GetSemanticModel(node.SyntaxTree);
+            Microsoft.CodeAnalysis.ITypeSymbol baseType = model.GetTypeInfo(node.Type).Type;
             SM_Type typeObj = null;
             if (baseType != null)
             {
@@ -309,8 +305,7 @@ namespace SourceModel
             if (HashTable.query(node))
                 return null;
 
-            Microsoft.CodeAnalysis.Compilation project_compiled = project.GetcompiledSource;
-            Microsoft.CodeAnalysis.SemanticModel model = project_compiled.GetSemanticModel(node.SyntaxTree);
+            Microsoft.CodeAnalysis.SemanticModel model = project.GetcompiledSource.GetSemanticModel(node.SyntaxTree);
             Microsoft.CodeAnalysis.ITypeSymbol ts = model.GetTypeInfo(node).Type;
             SM_TypeInfo type_result = new SM_TypeInfo();
             if (ts != null)
