@@ -342,9 +342,7 @@ namespace SourceModel
 
         private SM_Type searchType(string typeName, string typeNs, SM_Project project)
         {
-            // Uses a non-short-circuit |, but both operands are plain null checks, so the result
-            // is the same as ||.
-            if (typeNs == null | typeName == null)
+            if (typeNs == null || typeName == null)
                 return null;
             // The key includes the project, so two projects with the same type name and namespace
             // stay separate entries.
