@@ -131,7 +131,7 @@ namespace App
         }
 
         [Fact]
-        public void J1_modelsNamespacesTypesMethodsFieldsParametersAndLocals()
+        public void modelsNamespacesTypesMethodsFieldsParametersAndLocals()
         {
             SM_Project project = createModel();
             Assert.Equal(new[] { "App", "Geo", "Geo.Flat" }, project.getAllNamespaces().Select(x => x.getName()).OrderBy(x => x));
@@ -147,7 +147,7 @@ namespace App
         }
 
         [Fact]
-        public void J2_sourceFilesCountLinesListEachImportOnceAndSurviveAnUnreadableFile()
+        public void sourceFilesCountLinesListEachImportOnceAndSurviveAnUnreadableFile()
         {
             List<SM_SourceFile> files = createModel().getSourceFileList();
             Assert.Equal(2, files.Count);
@@ -165,7 +165,7 @@ namespace App
         }
 
         [Fact]
-        public void J3_modifiersFollowTheFixedAccessibilityOrder()
+        public void modifiersFollowTheFixedAccessibilityOrder()
         {
             SM_Project project = createModel();
             SM_Type shape = getType(project, "Geo", "Shape");
@@ -188,7 +188,7 @@ namespace App
         }
 
         [Fact]
-        public void J4_linesOfCodeCountTheBodyWithCrlfBlankLinesScrubbedAndNoBodyAsZero()
+        public void linesOfCodeCountTheBodyWithCrlfBlankLinesScrubbedAndNoBodyAsZero()
         {
             SM_Project project = createModel();
             Assert.Equal(5, getType(project, "Geo.Flat", "Util").getMethodList()[0].getLOC());
@@ -197,7 +197,7 @@ namespace App
         }
 
         [Fact]
-        public void J5_typesResolveToTheModelOrToPrimitivesAndFailuresAreCached()
+        public void typesResolveToTheModelOrToPrimitivesAndFailuresAreCached()
         {
             SM_Project project = createModel();
             SM_Type shape = getType(project, "Geo", "Shape");
@@ -224,7 +224,7 @@ namespace App
         }
 
         [Fact]
-        public void J6_baseTypesOutsideTheModelAreLeftOutAndCached()
+        public void baseTypesOutsideTheModelAreLeftOutAndCached()
         {
             SM_Project project = createModel();
             SM_Type square = getType(project, "App", "Square");
@@ -235,7 +235,7 @@ namespace App
         }
 
         [Fact]
-        public void J7_calledOverloadsAreNarrowedByCountThenArgumentTypesAndUnboundCallsLeftOut()
+        public void calledOverloadsAreNarrowedByCountThenArgumentTypesAndUnboundCallsLeftOut()
         {
             SM_Project project = createModel();
             SM_Method paint = find(getType(project, "App", "Square").getMethodList(), "paint");
@@ -244,7 +244,7 @@ namespace App
         }
 
         [Fact]
-        public void J8_typesAndMethodsOfAnotherProjectInTheListResolve()
+        public void typesAndMethodsOfAnotherProjectInTheListResolve()
         {
             Project lib = createProject(new AdhocWorkspace().CurrentSolution, "Lib", "namespace Lib { public class Base { public int get() { return 1; } } }");
             Project app = createProject(lib.Solution, "App", "namespace App { class Derived : Lib.Base { int use(Lib.Base b) { return b.get(); } } }")
