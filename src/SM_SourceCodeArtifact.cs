@@ -351,7 +351,7 @@ namespace SourceModel
                 return typeHashTable[type_key];
             else
             {
-                foreach (SM_Namespace ns in project.getAllNamespaces()) //Find in the same project
+                foreach (SM_Namespace ns in project.getAllNamespaces()) //Find in he same project
                 {
                     if (ns.name.Equals(typeNs))
                     {
